@@ -126,6 +126,7 @@ public class CarrierDrone : MonoBehaviour
             
         }else if (_currentState == State.Drop)
         {
+            var droppedObject = _currentObject;
             _currentObject.transform.parent = null;
             _currentObject.GetComponent<Rigidbody>().useGravity = true;
             _currentObjectIndex++;
@@ -141,8 +142,8 @@ public class CarrierDrone : MonoBehaviour
             }
             
             _currentState = State.Seek;
-            // Gets the next target, or the dropped package if none are left.
-            OnDropPackage?.Invoke(_currentObject);
+            // Listeners get the package that was just dropped.
+            OnDropPackage?.Invoke(droppedObject);
         }
     }
 

@@ -16,7 +16,7 @@ public class IntroManager : MonoBehaviour
     VideoPlayer _videoPlayer;
 
     [SerializeField]
-    Button _startGameButton;
+    UnityEngine.UI.Button _startGameButton;
     
     [SerializeField]
     string _firstLevel = "Main01";

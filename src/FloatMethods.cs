@@ -1,0 +1,10 @@
+public static class FloatMethods
+{
+	/// <summary>
+	/// Maps value from the range from1..to1 onto from2..to2, for example 1 in 0..2 onto 0..1 gives 0.5.
+	/// </summary>
+	public static float Remap(this float value, float from1, float to1, float from2, float to2)
+	{
+		return (value - from1) / (to1 - from1) * (to2 - from2) + from2;
+	}
+}

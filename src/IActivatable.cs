@@ -1,0 +1,7 @@
+/// <summary>
+/// Something a pressure Button turns on.
+/// </summary>
+public interface IActivatable
+{
+    void Activate();
+}

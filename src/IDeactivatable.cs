@@ -1,0 +1,7 @@
+/// <summary>
+/// Something that can be turned back off.
+/// </summary>
+public interface IDeactivatable
+{
+    void Deactivate();
+}

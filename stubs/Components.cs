@@ -65,15 +65,15 @@ namespace UnityEngine
     public class Renderer : Component
     {
         Material _material;
-        MaterialPropertyBlock _block = new MaterialPropertyBlock();
+        Dictionary<string, Color> _block = new Dictionary<string, Color>();
         public bool enabled = true;
         public Material sharedMaterial;
 
         /// <summary>This renderer's own copy of the shared material, made on first use.</summary>
         public Material material => _material ??= new Material(sharedMaterial);
 
-        public void SetPropertyBlock(MaterialPropertyBlock properties) => _block.colors = new Dictionary<string, Color>(properties.colors);
-        public void GetPropertyBlock(MaterialPropertyBlock dest) => dest.colors = new Dictionary<string, Color>(_block.colors);
+        public void SetPropertyBlock(MaterialPropertyBlock properties) => _block = new Dictionary<string, Color>(properties.colors);
+        public void GetPropertyBlock(MaterialPropertyBlock dest) => dest.colors = new Dictionary<string, Color>(_block);
     }
 
     public class MeshRenderer : Renderer { }

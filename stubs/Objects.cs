@@ -138,9 +138,7 @@ namespace UnityEngine
         internal double resumeAt;
     }
 
-    public class YieldInstruction { }
-
-    public class WaitForSeconds : YieldInstruction
+    public class WaitForSeconds
     {
         internal readonly float seconds;
         public WaitForSeconds(float seconds) { this.seconds = seconds; }
@@ -209,11 +207,7 @@ namespace UnityEngine
         public static float time { get; internal set; }
     }
 
-    public enum KeyCode
-    {
-        None = 0, Return = 13, Escape = 27, Space = 32,
-        A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z
-    }
+    public enum KeyCode { Escape = 27, Space = 32, B = 98 }
 
     /// <summary>The host part sets axes, buttons and keys; a press holds as "down" only in its own frame.</summary>
     public static class Input

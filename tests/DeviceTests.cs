@@ -78,7 +78,7 @@ public class DeviceTests
     {
         var belt = Level.Box("Conveyor", new Vector3(10, 0, 0), new Vector3(2, 1, 2));
         belt.GetComponent<BoxCollider>().isTrigger = true;
-        belt.transform.eulerAngles = new Vector3(20, 90, 0);
+        belt.transform.eulerAngles = new Vector3(0, 90, 20);
         belt.AddComponent<Conveyor>();
         var crate = Body<Rigidbody>("Crate", new Vector3(10, 0.5f, 0), new Vector3(1, 1, 1));
         Host.Run(0.2f);

@@ -10,7 +10,6 @@ namespace UnityEngine
     public static class Host
     {
         const BindingFlags Members = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
-        internal static readonly List<GameObject> Objects = new List<GameObject>();
         internal static readonly List<Component> Components = new List<Component>();
         internal static readonly List<Coroutine> Coroutines = new List<Coroutine>();
         static readonly List<(Object target, double at)> delayedDestroys = new List<(Object, double)>();
@@ -22,7 +21,7 @@ namespace UnityEngine
         /// <summary>Empties the scene and sets time, input and the loaded scene back.</summary>
         public static void Reset()
         {
-            Objects.Clear(); Components.Clear(); Coroutines.Clear(); delayedDestroys.Clear(); touching.Clear();
+            Components.Clear(); Coroutines.Clear(); delayedDestroys.Clear(); touching.Clear();
             hovered = null;
             frame = 0;
             clock = 0;
@@ -195,7 +194,6 @@ namespace UnityEngine
             gameObject.transform.parent?.children.Remove(gameObject.transform);
             foreach (Transform child in gameObject.transform.children.ToList()) Destroy(child.gameObject, 0);
             foreach (Component part in gameObject.components.ToList()) Destroy(part, 0);
-            Objects.Remove(gameObject);
         }
     }
 }

@@ -4,7 +4,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 
 namespace UnityEngine
 {
@@ -47,7 +46,6 @@ namespace UnityEngine
         {
             this.name = name;
             transform = AddComponent<Transform>();
-            Host.Objects.Add(this);
         }
 
         public bool activeInHierarchy => !destroyed && !asset && activeSelf && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);

@@ -16,12 +16,6 @@ public class DeviceTests
         player.GetComponent<Rigidbody>().velocity = velocity;
     }
 
-    static T Body<T>(string name, Vector3 position, Vector3 size) where T : Component
-    {
-        var box = Level.Box(name, position, size);
-        return box.GetComponent<T>() ?? box.AddComponent<T>();
-    }
-
     [Fact]
     public void PressureButtonActivatesItsMoveablesOnEachNewContact()
     {
@@ -80,7 +74,7 @@ public class DeviceTests
         belt.GetComponent<BoxCollider>().isTrigger = true;
         belt.transform.eulerAngles = new Vector3(0, 90, 20);
         belt.AddComponent<Conveyor>();
-        var crate = Body<Rigidbody>("Crate", new Vector3(10, 0.5f, 0), new Vector3(1, 1, 1));
+        var crate = Scene.Crate(new Vector3(10, 0.5f, 0));
         Host.Run(0.2f);
         Scene.Near(new Vector3(0, 0, -0.2f), crate.velocity, 1e-4f);
     }
@@ -113,7 +107,7 @@ public class DeviceTests
     public void BombIgnoresSoftHitsAndSparesTheBallBeyondItsRadius()
     {
         var (bomb, explosion) = Bomb(new Vector3(10, 0.5f, 0));
-        var crate = Body<Rigidbody>("Crate", new Vector3(10.8f, 0.5f, 0), new Vector3(1, 1, 1));
+        var crate = Scene.Crate(new Vector3(10.8f, 0.5f, 0));
         crate.velocity = new Vector3(-2, 0, 0);
         Host.Step();
         Assert.False(explosion.isPlaying);
@@ -226,7 +220,7 @@ public class DeviceTests
             .Set("textOn", new GameObject()).Set("textOff", new GameObject()).Set("textCaught", new GameObject());
         var button = Level.Box("ScannerButton", new Vector3(10, 0.5f, 0), new Vector3(1, 1, 1));
         button.AddComponent<PackageScannerButton>().Set("scanner", scanner);
-        var crate = Body<Rigidbody>("Crate", new Vector3(10, 0.5f, 0.8f), new Vector3(1, 1, 1));
+        var crate = Scene.Crate(new Vector3(10, 0.5f, 0.8f));
         crate.velocity = new Vector3(0, 0, -0.4f);
         Host.Step();
         Assert.Equal(PackageScanner.ScannerState.On, scanner.Get<PackageScanner.ScannerState>("_state"));

@@ -24,6 +24,9 @@ static class Scene
         return gameObject.AddComponent<T>();
     }
 
+    /// <summary>A unit box with a body.</summary>
+    public static Rigidbody Crate(Vector3 position) => Level.Box("Crate", position, new Vector3(1, 1, 1)).AddComponent<Rigidbody>();
+
     /// <summary>Presses a key or button for one frame.</summary>
     public static void Press(object key)
     {

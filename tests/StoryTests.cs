@@ -10,12 +10,7 @@ public class StoryTests
 {
     readonly Player player = Level.Build();
 
-    static GameObject Crate(Vector3 position)
-    {
-        var crate = Level.Box("Crate", position, new Vector3(1, 1, 1));
-        crate.AddComponent<Rigidbody>();
-        return crate;
-    }
+    static GameObject Crate(Vector3 position) => Scene.Crate(position).gameObject;
 
     static CarrierDrone Drone(Vector3 position, params GameObject[] targets)
     {

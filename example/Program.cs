@@ -50,7 +50,7 @@ Show("let go, rolled out");
 Input.Set("TurnLeft", true);
 Run(0.1f);
 Input.Set("TurnLeft", false);
-Console.WriteLine($"{Time.time,5:0.00}s TurnLeft for 5 frames: yaw {player.transform.eulerAngles.y:0}");
+Console.WriteLine($"{Time.time,5:0.00}s TurnLeft for 0.1 s: yaw {player.transform.eulerAngles.y:0}");
 Press(KeyCode.Space);
 Show("jumped");
 Run(1);

@@ -41,7 +41,7 @@ public class Bomb : MonoBehaviour
 			    }
 		    }
 
-		    GetComponent<AudioSource>().Play();
+		    AudioSource.PlayClipAtPoint(GetComponent<AudioSource>().clip, transform.position);
 		    Destroy(gameObject);
 	    }
     }

@@ -68,6 +68,8 @@ public class FridgeInBox : MonoBehaviour
             interpolationValue += Time.deltaTime * 2f ;
             yield return null; 
         }
+        _lidLeft.transform.localRotation = _targetRotationLidLeft;
+        _lidRight.transform.localRotation = _targetRotationLidRight;
     }
 
     IEnumerator OpenLids2()
@@ -82,5 +84,7 @@ public class FridgeInBox : MonoBehaviour
             interpolationValue += Time.deltaTime * 2f ;
             yield return null; 
         }
+        _lidUp.transform.localRotation = _targetRotationLidUp;
+        _lidDown.transform.localRotation = _targetRotationLidDown;
     }
 }

@@ -38,14 +38,14 @@ public class LaserDrone : MonoBehaviour
 
         player = FindObjectOfType<Player>();
 
-        hoverTop = transform.position += new Vector3(0, hoverHeight, 0);
-        hoverBottom = transform.position -= new Vector3(0, hoverHeight, 0);
+        hoverTop = transform.position + new Vector3(0, hoverHeight, 0);
+        hoverBottom = transform.position - new Vector3(0, hoverHeight, 0);
     }
 
     void Update()
     {
         currentPosition += Time.deltaTime * hoverSpeed;
-        transform.position = Vector3.Lerp(hoverTop, hoverBottom, Mathf.PingPong(currentPosition, hoverHeight));
+        transform.position = Vector3.Lerp(hoverTop, hoverBottom, Mathf.PingPong(currentPosition, 1f));
         
         if (beamDirection.x < -radius || beamDirection.x > radius)
         {

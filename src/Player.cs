@@ -172,14 +172,14 @@ public class Player : MonoBehaviour {
         // Das Rad drehen
         if (Input.GetButton("TurnLeft")) {
             Vector3 euler = _rigidbody.transform.eulerAngles;
-            euler.y += _rotationSpeed;
+            euler.y += _rotationSpeed * Time.deltaTime;
 
             _rigidbody.transform.eulerAngles = euler;
         }
 
         if (Input.GetButton("TurnRight")) {
             Vector3 euler = _rigidbody.transform.eulerAngles;
-            euler.y -= _rotationSpeed;
+            euler.y -= _rotationSpeed * Time.deltaTime;
 
             _rigidbody.transform.eulerAngles = euler;
         }

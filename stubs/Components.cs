@@ -109,7 +109,25 @@ namespace UnityEngine
 
     public class ParticleSystem : Playback { }
 
-    public class AudioSource : Playback { }
+    public class AudioClip : Object
+    {
+        public float length { get; internal set; }
+    }
+
+    public class AudioSource : Playback
+    {
+        public AudioClip clip;
+
+        /// <summary>Plays the clip from a new object at the position, which is destroyed when the clip ends.</summary>
+        public static void PlayClipAtPoint(AudioClip clip, Vector3 position)
+        {
+            var source = new GameObject("Clip at point").AddComponent<AudioSource>();
+            source.transform.position = position;
+            source.clip = clip;
+            source.Play();
+            Destroy(source.gameObject, clip.length);
+        }
+    }
 
     public class Animation : Playback { }
 

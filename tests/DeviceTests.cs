@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -83,7 +84,7 @@ public class DeviceTests
     {
         var explosion = Scene.Make<ParticleSystem>("Explosion", new Vector3(50, 50, 50));
         var bomb = Level.Box("Bomb", position, new Vector3(1, 1, 1));
-        bomb.AddComponent<AudioSource>();
+        bomb.AddComponent<AudioSource>().clip = new AudioClip { length = 1 };
         bomb.AddComponent<Bomb>().Set("explosion", explosion).Set("explosionRadius", 2f);
         return (bomb, explosion);
     }
@@ -92,15 +93,20 @@ public class DeviceTests
     public void BombHitHardExplodesAndKillsTheBallNearIt()
     {
         var (bomb, explosion) = Bomb(new Vector3(10, 0.5f, 0));
-        var sound = bomb.GetComponent<AudioSource>();
+        var clip = bomb.GetComponent<AudioSource>().clip;
         Host.Step();
         MoveBall(new Vector3(10, 0.5f, 0.8f), new Vector3(0, 0, -5));
         Host.Step();
         Assert.True(explosion.isPlaying);
         Assert.Equal(new Vector3(10, 0.5f, 0), explosion.transform.position);
-        Assert.True(sound.isPlaying);
         Assert.True(bomb == null);
         Assert.False(player.gameObject.activeSelf);
+        // The sound outlives the bomb, from where it blew up, until its clip ends.
+        var sound = Host.Components.OfType<AudioSource>().Single(s => s.clip == clip);
+        Assert.True(sound.isPlaying);
+        Assert.Equal(new Vector3(10, 0.5f, 0), sound.transform.position);
+        Host.Run(1);
+        Assert.True(sound == null);
     }
 
     [Fact]
@@ -169,7 +175,7 @@ public class DeviceTests
         {
             Host.Step();
             Vector3 position = line.transform.position, beam = (line.GetPosition(1) - position) / 10;
-            Assert.InRange(position.y, 5, 5.5f);
+            Assert.InRange(position.y, 4.5f, 5.5f);
             Assert.InRange(beam.x, -0.52f, 0.52f);
             Assert.Equal(-beam.x, beam.z, 3);
             least = Mathf.Clamp(beam.x, -1, least);

@@ -49,13 +49,14 @@ public class PlayerTests
     [Fact]
     public void TurnButtonsTurnTheBallAboutY()
     {
+        // 100 degrees a second, whatever the frame time.
         Input.Set("TurnLeft", true);
-        Host.Step();
-        Assert.Equal(100, player.transform.eulerAngles.y, 2);
+        Host.Run(0.5f);
+        Assert.Equal(50, player.transform.eulerAngles.y, 2);
         Input.Set("TurnLeft", false);
         Input.Set("TurnRight", true);
-        Host.Run(0.04f);
-        Assert.Equal(260, player.transform.eulerAngles.y, 2);
+        Host.Run(0.8f, 0.05f);
+        Assert.Equal(330, player.transform.eulerAngles.y, 2);
     }
 
     [Fact]

@@ -115,7 +115,9 @@ public class SampleTests
         var camera = Scene.Make<Camera>("Camera", new Vector3(0, 0, -10));
         var bullet = Host.Asset(Level.Box("Bullet", Vector3.zero, new Vector3(0.2f, 0.2f, 0.2f)));
         bullet.AddComponent<ForceShieldDestroyBall>().lifetime = 1;
-        Scene.Make<ForceShieldShootBall>("Shooter", new Vector3(0, 0, -10)).bullet = bullet.AddComponent<Rigidbody>();
+        var shooter = Scene.Make<ForceShieldShootBall>("Shooter", new Vector3(0, 0, -10));
+        shooter.bullet = bullet.AddComponent<Rigidbody>();
+        shooter.origshoot = shooter.transform;
         var shield = Level.Box("Shield", new Vector3(0, 1, 0), new Vector3(4, 4, 1));
         shield.AddComponent<ForceShieldImpactDetection>();
         Shade(shield);

@@ -20,7 +20,7 @@ namespace ValraTix
                 // The z component is used as the distance from the camera.
                 pos = Camera.main.ScreenToWorldPoint(pos);
 
-                Rigidbody instance = Instantiate(bullet, transform.position, Quaternion.identity);
+                Rigidbody instance = Instantiate(bullet, origshoot.position, Quaternion.identity);
                 instance.transform.LookAt(pos);
                 // A single push with the default force mode, so speed acts as a force and not a
                 // velocity.

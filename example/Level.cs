@@ -75,8 +75,9 @@ public static class Level
     /// Steps frames for the given seconds. Before each, the active ball falls, lands on the nearest box
     /// below it and turns as it rolls.
     /// </summary>
-    public static void Run(float seconds, float deltaTime = 0.02f)
+    public static void Run(float seconds)
     {
+        const float deltaTime = 0.02f;
         for (int i = 0; i < System.Math.Round(seconds / deltaTime); i++)
         {
             Player player = Object.FindObjectOfType<Player>();

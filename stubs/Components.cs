@@ -134,8 +134,8 @@ namespace UnityEngine
     /// <summary>Perspective, 60 degrees, 800x600 pixels.</summary>
     public class Camera : Behaviour
     {
-        public float fieldOfView = 60;
-        public int pixelWidth = 800, pixelHeight = 600;
+        const float fieldOfView = 60;
+        const int pixelWidth = 800, pixelHeight = 600;
 
         public static Camera main =>
             Host.Components.OfType<Camera>().FirstOrDefault(c => c.enabled && c.gameObject.activeInHierarchy);
@@ -203,14 +203,11 @@ namespace UnityEngine.Video
 
 namespace UnityEngine.SceneManagement
 {
-    public record struct Scene(string name);
-
     /// <summary>Records the loaded scene's name; no scene is written.</summary>
     public static class SceneManager
     {
         internal static string loaded;
         public static void LoadScene(string sceneName) => loaded = sceneName;
-        public static Scene GetActiveScene() => new Scene(loaded);
     }
 }
 
@@ -230,8 +227,5 @@ namespace UnityEngine.Sprites
 
 namespace UnityEngine.Serialization
 {
-    public class FormerlySerializedAsAttribute : System.Attribute
-    {
-        public FormerlySerializedAsAttribute(string oldName) { }
-    }
+    public class FormerlySerializedAsAttribute : System.Attribute { }
 }

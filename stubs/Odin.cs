@@ -1,5 +1,5 @@
-// Stand-in for Odin Inspector (not the library): the base class and attributes the game uses; the
-// attributes keep their arguments. An inspector button is the editor's: the host part calls the method.
+// Stand-in for Odin Inspector (not the library): the base class and attributes the game uses. An
+// inspector button is the editor's: the host part calls the method.
 using System;
 using UnityEngine;
 
@@ -9,8 +9,7 @@ namespace Sirenix.OdinInspector
 
     public class TitleGroupAttribute : Attribute
     {
-        public string Title;
-        public TitleGroupAttribute(string title) { Title = title; }
+        public TitleGroupAttribute(string title) { }
     }
 
     public class EnumToggleButtonsAttribute : Attribute { }
@@ -19,8 +18,7 @@ namespace Sirenix.OdinInspector
 
     public class ButtonAttribute : Attribute
     {
-        public ButtonSizes ButtonHeight;
-        public ButtonAttribute(ButtonSizes size) { ButtonHeight = size; }
+        public ButtonAttribute(ButtonSizes size) { }
     }
 }
 

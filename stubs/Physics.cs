@@ -13,16 +13,15 @@ namespace UnityEngine
     public class Rigidbody : Component
     {
         public Vector3 velocity, angularVelocity;
-        public float mass = 1;
         public bool useGravity = true, isKinematic;
 
-        /// <summary>Force: F/mass over one 0.02 s physics step; Impulse: F/mass.</summary>
+        /// <summary>Force: F over one 0.02 s physics step; Impulse: F. The mass is 1.</summary>
         public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force) => velocity += Change(force, mode);
         public void AddForce(float x, float y, float z, ForceMode mode = ForceMode.Force) => AddForce(new Vector3(x, y, z), mode);
         public void AddTorque(Vector3 torque, ForceMode mode = ForceMode.Force) => angularVelocity += Change(torque, mode);
         public void MovePosition(Vector3 position) => transform.position = position;
 
-        Vector3 Change(Vector3 force, ForceMode mode) => force / mass * (mode == ForceMode.Impulse ? 1 : 0.02f);
+        Vector3 Change(Vector3 force, ForceMode mode) => force * (mode == ForceMode.Impulse ? 1 : 0.02f);
     }
 
     public class Collider : Component
@@ -32,10 +31,9 @@ namespace UnityEngine
 
     public class BoxCollider : Collider
     {
-        public Vector3 center;
         public Vector3 size = new Vector3(1, 1, 1);
-        internal Vector3 min => transform.position + center - size / 2;
-        internal Vector3 max => transform.position + center + size / 2;
+        internal Vector3 min => transform.position - size / 2;
+        internal Vector3 max => transform.position + size / 2;
     }
 
     public class Collision

@@ -82,10 +82,10 @@ public class PlayerTests
         Assert.Equal(Vector3.zero, body.velocity);
     }
 
-    static string Below(Player player)
+    static Collider Below(Player player)
     {
         Physics.Raycast(player.transform.position, Vector3.down, out RaycastHit hit, 10, ~(1 << 8));
-        return hit.collider.name;
+        return hit.collider;
     }
 
     [Fact]
@@ -96,9 +96,8 @@ public class PlayerTests
         Input.Set(KeyCode.B, false);
         Assert.True(body.velocity.y > 7);
         Level.Run(0.5f);
-        Assert.Equal("Box(Clone)", Below(player));
-        Physics.Raycast(player.transform.position, Vector3.down, out RaycastHit box, 10, ~(1 << 8));
-        Assert.Equal(player.transform.position.y - 1.5f, box.collider.transform.position.y, 1);
+        Assert.Equal("Box(Clone)", Below(player).name);
+        Assert.Equal(player.transform.position.y - 1.5f, Below(player).transform.position.y, 1);
     }
 
     [Fact]
@@ -106,12 +105,12 @@ public class PlayerTests
     {
         Scene.Press(KeyCode.B);
         Host.Run(0.6f);
-        Assert.Equal("Floor", Below(player));
+        Assert.Equal("Floor", Below(player).name);
 
         Scene.Press(KeyCode.B);
         player.transform.position += new Vector3(0, 3, 0);
         Host.Run(0.6f);
-        Assert.Equal("Floor", Below(player));
+        Assert.Equal("Floor", Below(player).name);
     }
 
     [Fact]

@@ -100,12 +100,12 @@ public class StoryTests
         Host.Step();
         other.transform.position = new Vector3(30, 0.5f, 0.8f);
         Host.Run(1);
-        Assert.Null(SceneManager.GetActiveScene().name);
+        Assert.Null(SceneManager.loaded);
         mine.transform.position = new Vector3(30, 0.5f, 0.8f);
         Host.Run(0.48f);
-        Assert.Null(SceneManager.GetActiveScene().name);
+        Assert.Null(SceneManager.loaded);
         Host.Run(0.04f);
-        Assert.Equal("SampleScene", SceneManager.GetActiveScene().name);
+        Assert.Equal("SampleScene", SceneManager.loaded);
     }
 
     (GameObject intro, GameObject skip, Slider slider, VideoPlayer video, UnityEngine.UI.Button start) Intro()
@@ -145,9 +145,9 @@ public class StoryTests
         Assert.False(video.isPlaying);
         Assert.False(video.enabled);
         Assert.False(skip.activeSelf);
-        Assert.Null(SceneManager.GetActiveScene().name);
+        Assert.Null(SceneManager.loaded);
         Host.Step();
-        Assert.Equal("Main01", SceneManager.GetActiveScene().name);
+        Assert.Equal("Main01", SceneManager.loaded);
     }
 
     [Fact]
@@ -161,7 +161,7 @@ public class StoryTests
         Assert.False(video.enabled);
         Assert.False(skip.activeSelf);
         Host.Step();
-        Assert.Equal("Main01", SceneManager.GetActiveScene().name);
+        Assert.Equal("Main01", SceneManager.loaded);
     }
 
     (GameObject room, Image screen, Camera camera, Rigidbody dummy) Finale()
@@ -216,9 +216,9 @@ public class StoryTests
         Assert.True(dummy == null);
         Assert.Equal(1, screen.canvasRenderer.GetAlpha());
         Host.Run(1.9f);
-        Assert.Null(SceneManager.GetActiveScene().name);
+        Assert.Null(SceneManager.loaded);
         Host.Run(0.14f);
-        Assert.Equal("Credits", SceneManager.GetActiveScene().name);
+        Assert.Equal("Credits", SceneManager.loaded);
     }
 
     [Fact]
@@ -230,6 +230,6 @@ public class StoryTests
         Assert.Equal(new Vector3(28, 0.5f, 0), dummy.transform.position);
         Host.Run(8);
         Assert.True(dummy != null);
-        Assert.Equal("Credits", SceneManager.GetActiveScene().name);
+        Assert.Equal("Credits", SceneManager.loaded);
     }
 }

@@ -53,12 +53,12 @@ public class FridgeInBox : MonoBehaviour
         if (other.gameObject == _player.gameObject && _closed)
         {
             _closed = false;
-            StartCoroutine(OpenLids1());
-            StartCoroutine(OpenLids2());
+            StartCoroutine(OpenLeftAndRightLids());
+            StartCoroutine(OpenUpAndDownLids());
         }
     }
 
-    IEnumerator OpenLids1()
+    IEnumerator OpenLeftAndRightLids()
     {
         float interpolationValue = 0;
         while (interpolationValue < 1)
@@ -72,7 +72,7 @@ public class FridgeInBox : MonoBehaviour
         _lidRight.transform.localRotation = _targetRotationLidRight;
     }
 
-    IEnumerator OpenLids2()
+    IEnumerator OpenUpAndDownLids()
     {
         
         float interpolationValue = 0;

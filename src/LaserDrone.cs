@@ -89,10 +89,10 @@ public class LaserDrone : MonoBehaviour
         line.enabled = false;
         shotParticleSystem.Play();
         player.Kill();
-        StartCoroutine(KillAfterShot());
+        StartCoroutine(ShowBeamAfterShot());
     }
 
-    IEnumerator KillAfterShot()
+    IEnumerator ShowBeamAfterShot()
     {
         yield return new WaitForSeconds(0.25f);
         line.enabled = true;

@@ -96,7 +96,7 @@ public class BezosRoom : MonoBehaviour
 	    {
 		    // Pushes along the room's facing on the ground plane, with y rotation only. The force
 		    // is scaled by frame time over _rollingTime seconds.
-		    _dummyRigidbody.AddForce(Quaternion.Euler(0.0f, transform.eulerAngles.y, 0.0f) * new Vector3(0.0f, 0.0f, 1.0f) * _force * Time.deltaTime);
+		    _dummyRigidbody.AddForce(Quaternion.Euler(0.0f, transform.eulerAngles.y, 0.0f) * Vector3.forward * _force * Time.deltaTime);
 
 		    diff += Time.deltaTime;
 		    yield return null;

@@ -8,7 +8,7 @@ public class Conveyor : MonoBehaviour
     Vector2 texOffset;
     
     [SerializeField]
-    Vector3 direction = new Vector3(1.0f, 0.0f, 0.0f);
+    Vector3 direction = Vector3.right;
     
     [SerializeField]
     float speed = 50.0f;

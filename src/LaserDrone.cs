@@ -34,7 +34,7 @@ public class LaserDrone : MonoBehaviour
     {
         line = GetComponent<LineRenderer>();
 
-        beamDirection = new Vector3(0, -1, 0);
+        beamDirection = Vector3.down;
 
         player = FindObjectOfType<Player>();
 

@@ -163,8 +163,7 @@ public class Player : MonoBehaviour {
         int mask = 1 << 8;
         mask = ~mask;
         
-        Vector3 down = Vector3.down;
-        if (Physics.Raycast(transform.position, down, out RaycastHit hit, _boxCollider.size.y / 2 + 0.3f, mask)) return true;
+        if (Physics.Raycast(transform.position, Vector3.down, out RaycastHit hit, _boxCollider.size.y / 2 + 0.3f, mask)) return true;
         return false;
     }
 

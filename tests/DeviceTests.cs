@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Jobs 8-15: level devices and hazards, beside the example's level.</summary>
+/// <summary>Level devices and hazards, beside the example's level.</summary>
 public class DeviceTests
 {
     readonly Player player = Level.Build();

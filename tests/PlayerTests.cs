@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Jobs 1-7, in the example's level.</summary>
+/// <summary>The ball, its input, checkpoints, death and camera, in the example's level.</summary>
 public class PlayerTests
 {
     readonly Player player = Level.Build();

@@ -4,7 +4,7 @@ using UnityEngine;
 using ValraTix;
 using Xunit;
 
-/// <summary>Jobs 21-27: the asset samples and helpers.</summary>
+/// <summary>The asset samples and helpers.</summary>
 public class SampleTests
 {
     public SampleTests() => Host.Reset();

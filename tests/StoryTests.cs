@@ -5,7 +5,7 @@ using UnityEngine.UI;
 using UnityEngine.Video;
 using Xunit;
 
-/// <summary>Jobs 16-20: carrier drone, shredder, package received, intro and finale.</summary>
+/// <summary>Carrier drone, shredder, package received, intro and finale.</summary>
 public class StoryTests
 {
     readonly Player player = Level.Build();

@@ -30,8 +30,7 @@ namespace UnityEngine
         public static Vector3 right => new Vector3(1, 0, 0);
 
         public float this[int index] => index == 0 ? x : index == 1 ? y : z;
-        public float sqrMagnitude => x * x + y * y + z * z;
-        public float magnitude => MathF.Sqrt(sqrMagnitude);
+        public float magnitude => MathF.Sqrt(x * x + y * y + z * z);
         public Vector3 normalized => magnitude > 1e-5f ? this / magnitude : zero;
 
         public override string ToString() => $"({x:0.00}, {y:0.00}, {z:0.00})";

@@ -14,7 +14,7 @@ namespace Sirenix.OdinInspector
 
     public class EnumToggleButtonsAttribute : Attribute { }
 
-    public enum ButtonSizes { Small, Medium, Large, Gigantic }
+    public enum ButtonSizes { Medium }
 
     public class ButtonAttribute : Attribute
     {

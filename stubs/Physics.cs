@@ -17,7 +17,7 @@ namespace UnityEngine
 
         /// <summary>Force: F over one 0.02 s physics step; Impulse: F. The mass is 1.</summary>
         public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force) => velocity += Change(force, mode);
-        public void AddForce(float x, float y, float z, ForceMode mode = ForceMode.Force) => AddForce(new Vector3(x, y, z), mode);
+        public void AddForce(float x, float y, float z) => AddForce(new Vector3(x, y, z));
         public void AddTorque(Vector3 torque, ForceMode mode = ForceMode.Force) => angularVelocity += Change(torque, mode);
         public void MovePosition(Vector3 position) => transform.position = position;
 
